@@ -18,6 +18,7 @@ namespace KactusClient.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKAcHmovcWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKAcHmovcWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownType(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKAcHmovcWCF/AS_GetParams", ReplyAction="http://kactus/IKAcHmovcWCF/AS_GetParamsResponse")]
