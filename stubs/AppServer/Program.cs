@@ -68,12 +68,13 @@ Message Despachar(Servicio servicio, int sesion, Message peticion)
     MethodInfo operacion = typeof(IAppServerContract).GetMethods().First(m => m.GetCustomAttribute<OperationContractAttribute>().Action == peticion.Headers.Action);
     OperationContractAttribute contrato = operacion.GetCustomAttribute<OperationContractAttribute>();
     ParameterInfo[] parametros = operacion.GetParameters();
+    ParameterInfo[] entradas = parametros.Where(p => !p.IsOut).ToArray();
     object[] valores = new object[parametros.Length];
     XmlDictionaryReader cuerpo = peticion.GetReaderAtBodyContents();
     cuerpo.ReadStartElement();
-    foreach (ParameterInfo p in parametros.Where(p => !p.IsOut))
+    foreach (ParameterInfo p in entradas)
         valores[p.Position] = Serializador(p.ParameterType, p.Name).ReadObject(cuerpo);
-    Console.WriteLine($"[{sesion}] {operacion.Name}({string.Join(", ", parametros.Where(p => !p.IsOut).Select(p => Texto(valores[p.Position])))})");
+    Console.WriteLine($"[{sesion}] {operacion.Name}({string.Join(", ", entradas.Select(p => Texto(valores[p.Position])))})");
     object resultado;
     try
     {
