@@ -8,7 +8,8 @@ namespace KactusDiscovery
 
         public ServiceWrapper(string valueA, string valueB)
         {
-            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+            NetTcpBinding binding = new NetTcpBinding(SecurityMode.Transport);
+            binding.Security.Transport.ClientCredentialType = TcpClientCredentialType.None;
             Channel = new ChannelFactory<T>(binding, new EndpointAddress("net.tcp://" + valueA + "/" + valueB)).CreateChannel();
         }
     }

@@ -1,15 +1,19 @@
-// Stand-in for the Kactus application server: serves IAppServerContract over net.tcp on 127.0.0.1, one Servicio per session.
+// Stand-in for the Kactus application server: serves IAppServerContract over net.tcp with TLS on 127.0.0.1, one Servicio per session.
 using KactusClient.ServiceReference;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Xml;
 
 const string NS = "http://kactus";
 int inactivo = args.Length > 1 ? int.Parse(args[1]) : 600;
+X509Certificate2 certificado = Certificado();
 TcpListener escucha = new TcpListener(IPAddress.Loopback, int.Parse(args[0]));
 escucha.Start();
 Console.WriteLine("Escuchando en 127.0.0.1:" + ((IPEndPoint)escucha.LocalEndpoint).Port);
@@ -28,7 +32,7 @@ void Atender(TcpClient cliente, int sesion)
     cliente.ReceiveTimeout = inactivo * 1000;
     using (cliente)
     {
-        NetworkStream red = cliente.GetStream();
+        Stream red = cliente.GetStream();
         BinaryReader lector = new BinaryReader(red);
         BinaryWriter escritor = new BinaryWriter(red);
         try
@@ -40,7 +44,20 @@ void Atender(TcpClient cliente, int sesion)
                     case 0: lector.ReadBytes(2); break;
                     case 1: case 3: lector.ReadByte(); break;
                     case 2: lector.ReadBytes(lector.Read7BitEncodedInt()); break;
-                    case 0x0C: red.WriteByte(0x0B); break;
+                    case 9:
+                        lector.ReadString();
+                        red.WriteByte(0x0A);
+                        SslStream cifrado = new SslStream(red);
+                        cifrado.AuthenticateAsServer(certificado);
+                        red = cifrado;
+                        lector = new BinaryReader(red);
+                        escritor = new BinaryWriter(red);
+                        break;
+                    case 0x0C when red is SslStream: red.WriteByte(0x0B); break;
+                    case 0x0C:
+                        escritor.Write((byte)8);
+                        escritor.Write("http://schemas.microsoft.com/ws/2006/05/framing/faults/UpgradeInvalid");
+                        return;
                     case 6:
                         Message peticion = codificador.ReadMessage(new ArraySegment<byte>(lector.ReadBytes(lector.Read7BitEncodedInt())), buffers);
                         Message respuesta = Despachar(servicio, sesion, peticion);
@@ -109,4 +126,17 @@ DataContractSerializer Serializador(Type tipo, string nombre)
 string Texto(object valor)
 {
     return valor is object[] lista ? "{" + string.Join(", ", lista.Select(Texto)) + "}" : valor?.ToString() ?? "null";
+}
+
+X509Certificate2 Certificado()
+{
+    using X509Store propios = new X509Store(StoreName.My, StoreLocation.CurrentUser, OpenFlags.ReadWrite);
+    X509Certificate2 certificado = propios.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, "CN=127.0.0.1", true).FirstOrDefault(c => c.HasPrivateKey);
+    if (certificado != null) return certificado;
+    CertificateRequest pedido = new CertificateRequest("CN=127.0.0.1", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+    certificado = pedido.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(5));
+    propios.Add(certificado);
+    using X509Store raices = new X509Store(StoreName.Root, StoreLocation.CurrentUser, OpenFlags.ReadWrite);
+    raices.Add(X509CertificateLoader.LoadCertificate(certificado.RawData));
+    return certificado;
 }
