@@ -6,7 +6,7 @@ namespace KactusClient
 	[Guid("BE2B84AC-5F83-47C0-9492-9E29661980EE"), ComVisible(true)]
 	public interface IAppServerProxy 
 	{
-		void Set_Appserver(string valueA, string valueB);
+		void Set_Appserver(string servidor, string servicio);
 		int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 		int Generic(object pDataIN, out object pDataOUT);
 		System.DateTime BuscarFechaServidor();
