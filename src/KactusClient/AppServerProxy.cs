@@ -388,12 +388,10 @@ namespace KactusClient
         public int GenerarRMT(object pDataIN)
         {
             object[] xDataIn;
-            int iRetVal;
             try
             {
                 xDataIn = (object[])pDataIN;
-                iRetVal = com.GenerarRMT(xDataIn);
-                return iRetVal;
+                return com.GenerarRMT(xDataIn);
             }
             catch (FaultException ex)
             {
@@ -403,8 +401,7 @@ namespace KactusClient
             {
                 InicializaServer();
                 xDataIn = (object[])pDataIN;
-                iRetVal = com.GenerarRMT(xDataIn);
-                return iRetVal;
+                return com.GenerarRMT(xDataIn);
             }
             catch (TimeoutException ex)
             {
